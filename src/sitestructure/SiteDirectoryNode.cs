@@ -324,7 +324,7 @@ namespace elrenor.sitestructure
         /// </summary>
         public override void initSecurity(SiteSecurityNode secNode)
         {
-            _admittedRoles = secNode.allAdmittedRoles(path, false);
+            a = secNode.allAdmittedRoles(path, false);
             foreach (SiteNode nd in _children)
             {
                 nd.initSecurity(secNode);
@@ -341,7 +341,7 @@ namespace elrenor.sitestructure
             bool changed = false;
             List<string> newAdmRoles = new List<string>();
             foreach (string role in admRoles) {
-                if (!_admittedRoles.Contains(role)) changed = true;
+                if (!a.Contains(role)) changed = true;
                 else newAdmRoles.Add(role);
             }
             if (changed) secNode.addConstraint(path, newAdmRoles);

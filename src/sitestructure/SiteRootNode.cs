@@ -40,6 +40,8 @@ namespace elrenor.sitestructure
     {
       XmlDocument doc = new XmlDocument();
       doc.AppendChild(doc.CreateElement("web-app"));
+      // Like a new directory, the root starts with "link" navigation in an index-page child.
+      doc.DocumentElement.AppendChild(doc.CreateElement("index-page")).InnerText = "link";
       return new SiteRootNode(doc);
     }
 

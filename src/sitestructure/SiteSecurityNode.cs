@@ -167,6 +167,7 @@ namespace elrenor.sitestructure
                 node.AppendChild(n);
                 nd = new SiteSecurityConstraintNode(n, this);
                 map[roles] = nd;
+                constraints.Add(nd);
             }
             nd.addPattern(path);
         }

@@ -173,9 +173,9 @@ namespace elrenor.gui
 
 		private void closeButton_Click(object sender, EventArgs e)
 		{
-			// Disposing closes the form, and later use of this instance throws
-			// ObjectDisposedException.
-			Dispose ();
+			// Closing, not disposing: under Mono a form disposed while shown as a dialog leaves
+			// the window behind it disabled.
+			Close ();
 		}
 	}
 }

@@ -258,6 +258,7 @@ namespace elrenor.parser
 							// Without pgen the buffered page is not written anywhere.
 							if(pgen != null)
 								pgen.generate(output, sw.ToString(), nd, n);
+							sw = new StringWriter();
 							sw1 = new StreamWriter(output);
 						}
 					}

@@ -32,6 +32,19 @@ public class SiteStructureTests
     }
 
     [Fact]
+    public void NavigationIsWrittenIntoTheDirectorysOwnIndexPage()
+    {
+        // The root has none of its own; d's own follows its subdirectory's.
+        SiteRootNode root = Site.open("<web-app><directory name=\"d\"><directory name=\"e\"><index-page>link</index-page></directory><index-page>link</index-page></directory></web-app>");
+        root.navigationType = NavigationType.getByShortName("frame");
+        ((SiteDirectoryNode)root.children[0]).navigationType = NavigationType.getByShortName("javascript_external");
+
+        SiteRootNode again = Site.open(Site.store(root));
+        SiteDirectoryNode d = (SiteDirectoryNode)again.children[0];
+        Assert.Equal(new[] { "frame", "javascript_external", "link" }, new[] { again, d, (SiteDirectoryNode)d.children[0] }.Select(n => n.navigationType.shortName));
+    }
+
+    [Fact]
     public void FillBuildsANewSiteWithTheChosenNavigationTypes()
     {
         SiteRootNode root = SiteRootNode.fromScratch();

@@ -92,10 +92,9 @@ namespace elrenor.sitestructure
                 if (value != null)
                 {
                     _navType = value;
-                    // Assumes the element already has an index-page child; without one, indexing
-                    // [0] fails.
+                    // Written into the element's own index-page child, which is made when it has none.
                     if (!_navTypes.Contains(_navType)) _navTypes = new List<NavigationType>(new NavigationType[] { _navType });
-                    ((XmlElement)_node).GetElementsByTagName("index-page")[0].InnerText = value.shortName;
+                    (_node.SelectSingleNode("index-page") ?? _node.AppendChild(_node.OwnerDocument.CreateElement("index-page"))).InnerText = value.shortName;
                 }
             }
         }

@@ -1,10 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 
+using elrenor.generator;
 using elrenor.gui;
 using elrenor.library;
 using elrenor.parser;
@@ -47,7 +49,16 @@ public class GeneratorTests
         root.initSecurity();
         frames.toggleAccessibleTo("user");
 
-        string dest = Site.generate(root);
+        // Another program reading the template's index files does not keep it from being read.
+        string dest;
+        string lib = Site.library.templatesList[0].path;
+        using (File.OpenRead(Path.Combine(lib, "buildingblocks", "index.xml")))
+        using (File.OpenRead(Path.Combine(lib, "buildingblocks", "tablelisting", "index.xml")))
+        using (File.OpenRead(Path.Combine(lib, "navigation", "frame", "index.xml")))
+        {
+            BuildingBlockType.loadTypes(Site.library);
+            dest = Site.generate(root);
+        }
 
         string index = File.ReadAllText(Path.Combine(dest, "index.html"));
         foreach (string target in new[] { "about.html", "tablelisting.html", "loginform.html", "loginform_error.html", "js/index.html", "frames/index.html" })
@@ -72,6 +83,19 @@ public class GeneratorTests
         Assert.Equal("BASIC", web.SelectSingleNode("//login-config/auth-method").InnerText);
         Assert.Equal("user", web.SelectSingleNode("//security-role/role-name").InnerText);
         Directory.Delete(dest, true);
+    }
+
+    [Fact]
+    public void EachPageBlockOfATextTemplateHoldsOnlyItsOwnText()
+    {
+        SiteRootNode root = SiteRootNode.fromScratch();
+        Parser text = Parser.byName("text");
+        text.pgen = new Generator(Site.library.templatesList[0], root, Path.GetTempPath()).pageGenerator;
+        MemoryStream output = new MemoryStream();
+        text.parse(new MemoryStream(Encoding.UTF8.GetBytes("#page\nfirst\n#endpage\n#page\nsecond\n#endpage\n")), output, root, null);
+
+        string pages = Encoding.UTF8.GetString(output.ToArray());
+        Assert.Single(Regex.Matches(pages, "first"));
     }
 
     [Fact]

@@ -94,11 +94,12 @@ namespace elrenor.library
         // index.xml is read once, on first use, and reused by generate and getNavigationEntry.
         if (_doc == null)
         {
-          FileStream infile = new FileStream(Path.GetFullPath(Path.Combine(basePath, "index.xml")), FileMode.Open);
-          _doc = new XmlDocument();
-          _doc.XmlResolver = null;
-          _doc.Load(infile);
-          infile.Close();
+          using (FileStream infile = new FileStream(Path.GetFullPath(Path.Combine(basePath, "index.xml")), FileMode.Open, FileAccess.Read))
+          {
+            _doc = new XmlDocument();
+            _doc.XmlResolver = null;
+            _doc.Load(infile);
+          }
         }
         return _doc;
       }

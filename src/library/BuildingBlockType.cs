@@ -46,10 +46,11 @@ namespace elrenor.library
             Dictionary<string, bool> used = new Dictionary<string, bool>();
             foreach (Template t in l.templatesList)
             {
-                FileStream fs = new FileStream(Path.GetFullPath(Path.Combine(Path.Combine(t.path, "buildingblocks"), "index.xml")), FileMode.Open);
                 XmlDocument doc = new XmlDocument();
-                doc.Load(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(Path.GetFullPath(Path.Combine(Path.Combine(t.path, "buildingblocks"), "index.xml")), FileMode.Open, FileAccess.Read))
+                {
+                    doc.Load(fs);
+                }
                 foreach (XmlNode n in doc.DocumentElement.ChildNodes)
                 {
                     if (n.Name == "buildingblock")

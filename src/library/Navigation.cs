@@ -198,10 +198,11 @@ namespace elrenor.library
 
         private void loadDoc()
         {
-            FileStream fs = new FileStream(Path.GetFullPath(Path.Combine(basePath, "index.xml")), FileMode.Open);
-            doc = new XmlDocument();
-            doc.Load(fs);
-            fs.Close();
+            using (FileStream fs = new FileStream(Path.GetFullPath(Path.Combine(basePath, "index.xml")), FileMode.Open, FileAccess.Read))
+            {
+                doc = new XmlDocument();
+                doc.Load(fs);
+            }
         }
 
         /// <summary>

@@ -323,7 +323,7 @@ namespace elrenor.sitestructure
         /// </summary>
         public override void initSecurity(SiteSecurityNode secNode)
         {
-            a = secNode.allAdmittedRoles(path, false);
+            _admittedRoles = secNode.allAdmittedRoles(path, false);
             foreach (SiteNode nd in _children)
             {
                 nd.initSecurity(secNode);
@@ -340,7 +340,7 @@ namespace elrenor.sitestructure
             bool changed = false;
             List<string> newAdmRoles = new List<string>();
             foreach (string role in admRoles) {
-                if (!a.Contains(role)) changed = true;
+                if (!_admittedRoles.Contains(role)) changed = true;
                 else newAdmRoles.Add(role);
             }
             if (changed) secNode.addConstraint(path, newAdmRoles);

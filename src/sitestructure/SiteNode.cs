@@ -8,20 +8,20 @@ using elrenor;
 namespace elrenor.sitestructure
 {
 	/// <summary>
-	/// A page backed by an XML node; a holds the roles granted at this node.
+	/// A page backed by an XML node; _admittedRoles holds the roles granted at this node.
 	/// </summary>
 	public class SiteNode : EntityWithProperties
 	{
 		protected string _name;
 		protected XmlNode _node;
 		protected SiteDirectoryNode _parent;
-		protected List<string> a;
+		protected List<string> _admittedRoles;
 
 		public SiteNode(string name, XmlNode node)
 		{
 			_name = name;
 			_node = node;
-			a = new List<string>();
+			_admittedRoles = new List<string>();
 			_parent = null;
 		}
 
@@ -32,7 +32,7 @@ namespace elrenor.sitestructure
 		{
 			_name = parent.uniquifyName(name);
 			_node = node;
-			a = new List<string>();
+			_admittedRoles = new List<string>();
 			_parent = parent;
 		}
 
@@ -109,7 +109,7 @@ namespace elrenor.sitestructure
 		public virtual bool accessibleTo(string role)
 		{
 			// A role has access only if every ancestor admits it and this node lists it.
-			return (_parent == null || _parent.accessibleTo(role)) && a.Contains(role);
+			return (_parent == null || _parent.accessibleTo(role)) && _admittedRoles.Contains(role);
 		}
 		// sets this node to be accesible/non-accessible in such a way that the result is consistent
 		// with the security constraints
@@ -121,21 +121,21 @@ namespace elrenor.sitestructure
 			{
 				// recursively open entire chain if needed
 				_parent.toggleAccessibleTo(role);
-				if(!a.Contains(role))
-					a.Add(role);
+				if(!_admittedRoles.Contains(role))
+					_admittedRoles.Add(role);
 			}
 			else
 			{
-				if(a.Contains(role))
-					a.Remove(role);
+				if(_admittedRoles.Contains(role))
+					_admittedRoles.Remove(role);
 				else
-					a.Add(role);
+					_admittedRoles.Add(role);
 			}
 		}
 
 		public virtual void initSecurity(SiteSecurityNode secNode)
 		{
-			a = secNode.allAdmittedRoles(this.path, false);
+			_admittedRoles = secNode.allAdmittedRoles(this.path, false);
 		}
 		// this updates the node andall its children to match the given admission roles
 		// it only changes what needs to be changed on the dom tree
@@ -144,13 +144,13 @@ namespace elrenor.sitestructure
 			// when we reach the leaves of a tree, it's time to build a security constraint
 			// but only when different from the parent roles
 			bool diff = false;
-			// With admRoles [admin, user] and a [admin], diff is set and a constraint for [admin]
-			// is added at this path.
+			// With admRoles [admin, user] and _admittedRoles [admin], diff is set and a constraint
+			// for [admin] is added at this path.
 			List<string> newRoles = new List<string>();
 			foreach(string r in admRoles)
 			{
 				// check if changed
-				if(!a.Contains(r))
+				if(!_admittedRoles.Contains(r))
 				{
 					// found one new role, we're deviating from parent security constraints
 					diff = true;

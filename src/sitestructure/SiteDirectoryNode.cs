@@ -50,7 +50,7 @@ namespace elrenor.sitestructure
                 {
                     // Subdirectories are built recursively, so the whole subtree already exists
                     // before this directory counts its depth below.
-                    _children.Add(new SiteDirectoryNode((string)n.Attributes["name"].Value, n, this));
+                    _children.Add(new SiteDirectoryNode(n.Attributes["name"].Value, n, this));
                 }
                 else if (n.Name == "index-page")
                 {
@@ -59,7 +59,7 @@ namespace elrenor.sitestructure
                 }
                 else if (n.Name == "buildingblock")
                 {
-                    _children.Add(new SiteBlockNode((string)n.Attributes["name"].Value, n, BuildingBlockType.getByShortName((string)n.Attributes["type"].Value), this));
+                    _children.Add(new SiteBlockNode(n.Attributes["name"].Value, n, BuildingBlockType.getByShortName(n.Attributes["type"].Value), this));
                 }
                 else if (n.Name == "page")
                 {

@@ -29,7 +29,7 @@ namespace elrenor.sitestructure
         public WebResourceCollectionNode wrc;
         public List<string> roles = new List<string>();
 
-        public SiteSecurityConstraintNode(XmlNode node, SiteSecurityNode parent) : base("security-constraint", node, (SiteDirectoryNode)parent)
+        public SiteSecurityConstraintNode(XmlNode node, SiteSecurityNode parent) : base("security-constraint", node, parent)
         {
             roles.Clear();
             foreach (XmlNode n in node.ChildNodes) {

@@ -57,7 +57,7 @@ namespace elrenor.sitestructure
         }
 
         public SiteSecurityNode(XmlNode node, SiteRootNode parent)
-            : base("security", node, (SiteDirectoryNode)parent)
+            : base("security", node, parent)
         {
             users.Clear();
             _loginConfig = null;

@@ -82,9 +82,9 @@ namespace elrenor.library
         /// </summary>
         public static BuildingBlockType getByShortName(string sn)
         {
-            if (_types != null) foreach (BuildingBlockType nst in _types)
+            if (_types != null) foreach (BuildingBlockType bbt in _types)
             {
-                if (nst.shortName == sn) return nst;
+                if (bbt.shortName == sn) return bbt;
             }
             throw new Unknown(sn);
         }

@@ -76,9 +76,9 @@ namespace elrenor.sitestructure
 
         private int countRealDirectories()
         {
-            int _r = 0;
-            foreach (SiteNode nd in _children) if (nd is SiteDirectoryNode) _r++;
-            return _r;
+            int r = 0;
+            foreach (SiteNode nd in _children) if (nd is SiteDirectoryNode) r++;
+            return r;
         }
 
         public NavigationType navigationType

@@ -144,10 +144,10 @@ namespace elrenor.sitestructure
         /// Constraints with the same set of roles are shared, so several paths become url-patterns
         /// of one constraint. map is only created by rescan(), which must run first.
         /// </summary>
-        internal void addConstraint(string path, List<string> __roles)
+        internal void addConstraint(string path, List<string> admittedRoles)
         {
             SiteSecurityConstraintNode nd;
-            HashableList roles = new HashableList(__roles);
+            HashableList roles = new HashableList(admittedRoles);
             if (map.ContainsKey(roles))
             {
                 nd = map[roles];

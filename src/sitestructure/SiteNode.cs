@@ -52,8 +52,7 @@ namespace elrenor.sitestructure
 			{
 				// Spaces become underscores, and the XML name attribute is written before
 				// uniquifying. The attribute must already exist.
-				string nn = value;
-				nn = nn.Replace(' ', '_');
+				string nn = value.Replace(' ', '_');
 				_node.Attributes["name"].Value=nn;
 				// only set the name if you are also in a directory
 				// else it is your duty to ensure uniqeness
